@@ -95,7 +95,7 @@ public class LocalizationManager : MonoBehaviour {
 	/// <summary>
 	/// The choice is saved, so later starts skip the popup.
 	/// </summary>
-	void OnSelectLanguage(SystemLanguage selected) {
+	public void OnSelectLanguage(SystemLanguage selected) {
 		language = selectedLanguage = selected;
 		LocalizerDB.GetInstance().language = selected;
 		ready = true;

@@ -123,6 +123,7 @@ public class LocalizerDB {
 	
 	public void SaveHashtable(SystemLanguage language, Hashtable ht)
 	{
+		File.WriteAllText(Application.dataPath + "/Resources/" + GetPathForLanguage(language) + ".json", MiniJSON.jsonEncode(ht));
 	}
 
 	/// <summary>

@@ -1,0 +1,7 @@
+public enum AdType
+{
+	Banner,
+	Interstitial,
+	Video,
+	V4C
+}

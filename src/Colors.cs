@@ -1,0 +1,8 @@
+/// <summary>
+/// Rich text colour names.
+/// </summary>
+public enum Colors
+{
+	aqua,
+	cyan
+}
