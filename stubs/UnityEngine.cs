@@ -426,8 +426,9 @@ namespace UnityEngine
 		{
 			for(Type t = from.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
-				foreach(FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				foreach(FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
+					if(!Serialized(f.FieldType)) continue;
 					object value = f.GetValue(from);
 					Object o = value as Object;
 					Object mapped;
@@ -435,6 +436,16 @@ namespace UnityEngine
 					f.SetValue(to, value);
 				}
 			}
+		}
+
+		/// <summary>
+		/// As the engine, a clone gets the public fields of the kinds it serializes; others start anew.
+		/// </summary>
+		static bool Serialized(Type type)
+		{
+			if(type.IsArray) return Serialized(type.GetElementType());
+			if(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(type.GetGenericArguments()[0]);
+			return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(Vector2) || type == typeof(Vector3) || typeof(Object).IsAssignableFrom(type);
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
