@@ -31,6 +31,7 @@ public class PuzzleTests
 		Assert.False(Play.Pack(0).IsLevelLocked(2));
 		Assert.True(Play.Shown("Popup_LevelEnd"));
 		Assert.Equal("Level complete", Play.Text("Popup_LevelEnd/Text_Title"));
+		Assert.Equal(1, Play.Events("LevelStart:pack1:1"));
 		Assert.Equal(1, Play.Events("LevelComplete:pack1:1"));
 		Play.NoExceptions();
 	}
@@ -88,6 +89,7 @@ public class PuzzleTests
 		AStarSolver solver = game.gameObject.AddComponent<AStarSolver>();
 		solver.Solve(game.board);
 		Assert.Equal(best - 1, solver.solution.Count);
+		Assert.Equal(1, Play.Events("LevelHint:pack1:7"));
 	}
 
 	[Fact]
