@@ -20,6 +20,7 @@ public static class Play
 	public static void Reset()
 	{
 		string source = Scenes.FindDataPath();
+		if(dataPath != null && Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 		dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Copy(Path.Combine(source, "Resources"), Path.Combine(dataPath, "Resources"));
 		Scenes.Prepare(dataPath);
