@@ -60,4 +60,8 @@ public class LanguageSelectPopup : Menu {
 			onSelectedLanguage( SystemLanguage.English );
 		}
 	}
+
+	protected override void OnBack(){
+		Button_CloseClick();
+	}
 }

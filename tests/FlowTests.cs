@@ -125,7 +125,7 @@ public class FlowTests
 	}
 
 	[Fact]
-	public void NextShowsTheCrossPromotionFromLevelFiveOnly()
+	public void NextShowsTheCrossPromotionFromLevelFiveOnThenAnInterstitial()
 	{
 		Play.Start();
 		Play.Unlock(Play.Pack(0), 5);
@@ -140,6 +140,13 @@ public class FlowTests
 		Assert.Equal(6, game.level);
 		Play.Wait(1.1f);
 		Assert.False(game.activeControls);
+
+		Play.Tap("Popup_MoreGames/Button_Close");
+		Assert.True(ChartboostAndroid.hasCachedInterstitial(CBLocation.HomeScreen));
+		Finish(game);
+		Play.Tap("Popup_LevelEnd/Button_Next");
+		Assert.False(Play.Shown("Popup_MoreGames"));
+		Assert.False(ChartboostAndroid.hasCachedInterstitial(CBLocation.HomeScreen));
 	}
 
 	[Fact]

@@ -56,12 +56,14 @@ public static class Play
 	{
 		Assert.True(Commands.Tap(path), "no button on the screen at " + path);
 		Host.Frame();
+		NoExceptions();
 	}
 
 	public static void Key(string name)
 	{
 		Host.PressKey(name);
 		Host.Frame();
+		NoExceptions();
 	}
 
 	public static void Wait(float seconds)
