@@ -34,13 +34,21 @@ public class LocalisationTests
 	}
 
 	[Fact]
-	public void ClosingTheLanguagePopupMeansEnglishAndOtherLanguagesAreNotAsked()
+	public void ClosingTheLanguagePopupOrGoingBackMeansEnglishAndOtherLanguagesAreNotAsked()
 	{
 		Play.Reset();
 		Application.systemLanguage = SystemLanguage.French;
 		Scenes.BuildBoot(false);
 		Play.Wait(1);
 		Play.Tap("Popup_LanguageSelect/Button_Close");
+		Assert.Equal("English", PlayerPrefs.GetString("LanguageSelected"));
+
+		Play.Reset();
+		Application.systemLanguage = SystemLanguage.French;
+		Play.Boot();
+		Play.Key("Escape");
+		Play.Wait(5);
+		Assert.True(Play.Shown("MainMenu"));
 		Assert.Equal("English", PlayerPrefs.GetString("LanguageSelected"));
 
 		Play.Reset();
