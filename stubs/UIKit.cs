@@ -15,25 +15,13 @@ public class UIButton : MonoBehaviour
 	public void Tap()
 	{
 		if(scriptWithMethodToInvoke == null || string.IsNullOrEmpty(methodToInvoke)) return;
-		MethodInfo m = null;
-		for(Type t = scriptWithMethodToInvoke.GetType(); m == null && t != null; t = t.BaseType)
-		{
-			m = t.GetMethod(methodToInvoke, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-		}
+		MethodInfo m = World.FindMethod(scriptWithMethodToInvoke.GetType(), methodToInvoke, Type.EmptyTypes);
 		if(m == null)
 		{
 			Debug.LogWarning("No method " + methodToInvoke + " on " + scriptWithMethodToInvoke.GetType().Name);
 			return;
 		}
-		try
-		{
-			m.Invoke(scriptWithMethodToInvoke, null);
-		}
-		catch(TargetInvocationException e)
-		{
-			Host.exceptions.Add(e.InnerException);
-			Console.WriteLine("Exception: " + e.InnerException);
-		}
+		World.Call(m, scriptWithMethodToInvoke, null);
 	}
 }
 
