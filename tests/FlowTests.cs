@@ -3,14 +3,6 @@ using Xunit;
 
 public class FlowTests
 {
-	static void Finish(Game game)
-	{
-		Play.Solve(game);
-		Play.Wait(1.5f);
-		Assert.True(Play.Shown("Popup_LevelEnd"));
-		Play.NoExceptions();
-	}
-
 	[Fact]
 	public void BootFillsTheSplashSizesTheCamerasAndShowsTheMainMenu()
 	{
@@ -95,13 +87,13 @@ public class FlowTests
 	{
 		Play.Start();
 		Game game = Play.Level(0, 1);
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Again");
 		Assert.False(Play.Shown("Popup_LevelEnd"));
 		Assert.Equal(0, game.moves);
 		Assert.Equal(1, game.level);
 
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.Equal(2, game.level);
 		Assert.True(Play.Shown("Popup_Tutorial_03"));
@@ -114,7 +106,7 @@ public class FlowTests
 		Play.Start();
 		Play.Unlock(Play.Pack(0), 10);
 		Game game = Play.Level(0, 10);
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.Equal("Enjoying the game?", Play.Text("Popup_Generic/Text_Title"));
 		Assert.Equal(11, game.level);
@@ -130,11 +122,11 @@ public class FlowTests
 		Play.Start();
 		Play.Unlock(Play.Pack(0), 5);
 		Game game = Play.Level(0, 4);
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.False(Play.Shown("Popup_MoreGames"));
 
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.True(Play.Shown("Popup_MoreGames"));
 		Assert.Equal(6, game.level);
@@ -143,7 +135,7 @@ public class FlowTests
 
 		Play.Tap("Popup_MoreGames/Button_Close");
 		Assert.True(ChartboostAndroid.hasCachedInterstitial(CBLocation.HomeScreen));
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.False(Play.Shown("Popup_MoreGames"));
 		Assert.False(ChartboostAndroid.hasCachedInterstitial(CBLocation.HomeScreen));
@@ -155,7 +147,7 @@ public class FlowTests
 		Play.Start();
 		Game game = Play.Level(0, 1);
 		while(game.moves <= game.GetMaxMovesForLevel()) Play.Key(Play.Wasted(game.board));
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.Equal("Level locked", Play.Text("Popup_Generic/Text_Title"));
 		Assert.Equal(1, game.level);
@@ -167,7 +159,7 @@ public class FlowTests
 		Play.Start();
 		Play.Unlock(Play.Pack(0), 12);
 		Game game = Play.Level(0, 12);
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.True(Play.Shown("Popup_PackCompleted"));
 		Play.Tap("Popup_PackCompleted/Button_Replay");
@@ -178,7 +170,7 @@ public class FlowTests
 		Play.Tap("LevelSelectMenu/Button_Play");
 		Host.Frame();
 		game = Game.anInstance;
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Play.Tap("Popup_PackCompleted/Button_Next");
 		Assert.True(Play.Shown("PackSelectMenu"));
@@ -191,7 +183,7 @@ public class FlowTests
 		Play.Start();
 		Play.Unlock(Play.Pack(1), 10);
 		Game game = Play.Level(1, 10);
-		Finish(game);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.True(Play.Shown("Popup_TrialComplete"));
 		Assert.Equal("$1.99", Play.Text("Popup_TrialComplete/Text_Price"));

@@ -118,6 +118,17 @@ public static class Play
 	}
 
 	/// <summary>
+	/// Solves the board and waits for the level end popup.
+	/// </summary>
+	public static void Finish(Game game)
+	{
+		Solve(game);
+		Wait(1.5f);
+		Assert.True(Shown("Popup_LevelEnd"));
+		NoExceptions();
+	}
+
+	/// <summary>
 	/// A swipe that moves some pawn, or null when none does.
 	/// </summary>
 	public static string Wasted(Board board)

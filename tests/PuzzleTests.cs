@@ -23,8 +23,7 @@ public class PuzzleTests
 		Game game = Play.Level(0, 1);
 		Assert.True(Play.Pack(0).IsLevelLocked(2));
 
-		Play.Solve(game);
-		Play.Wait(1.5f);
+		Play.Finish(game);
 
 		Assert.Equal(3, completed);
 		Assert.Equal(3, Play.Pack(0).GetStarsForLevel(1));
@@ -42,8 +41,7 @@ public class PuzzleTests
 		Play.Start();
 		Game game = Play.Level(0, 1);
 		while(game.moves <= game.GetMaxMovesForLevel()) Play.Key(Play.Wasted(game.board));
-		Play.Solve(game);
-		Play.Wait(1.5f);
+		Play.Finish(game);
 
 		Assert.Equal(0, Play.Pack(0).GetStarsForLevel(1));
 		Assert.True(Play.Pack(0).IsLevelLocked(2));
@@ -123,10 +121,7 @@ public class PuzzleTests
 		Play.Tap("InGameScreen/Button_Hint");
 		Assert.Equal("Restart the level to try again", Play.Text("Popup_StateUnsolvable/Text_Body").Replace("\n", " "));
 		Play.Tap("Popup_StateUnsolvable/Button_Restart");
-		Play.Solve(game);
-		Play.Wait(1.5f);
-		Assert.True(Play.Shown("Popup_LevelEnd"));
-		Play.NoExceptions();
+		Play.Finish(game);
 	}
 
 	[Fact]
@@ -140,9 +135,7 @@ public class PuzzleTests
 		Assert.Equal(3, game.board.pawns.Count);
 		Assert.False(game.board.IsSolved());
 		Assert.InRange(game.GetBestForLevel(), 1, 12);
-		Play.Solve(game);
-		Play.Wait(1.5f);
-		Assert.True(Play.Shown("Popup_LevelEnd"));
+		Play.Finish(game);
 	}
 
 	[Fact]

@@ -156,8 +156,7 @@ public class ServicesTests
 	{
 		Play.Start();
 		Game game = Play.Level(0, 1);
-		Play.Solve(game);
-		Play.Wait(1.5f);
+		Play.Finish(game);
 		Assert.True(Prefs.GetBool("Achievementfirst_level"));
 		Assert.Null(PlayGameServices.unlocked);
 
@@ -170,8 +169,7 @@ public class ServicesTests
 
 		Play.Unlock(Play.Pack(0), 5);
 		game = Play.Level(0, 5);
-		Play.Solve(game);
-		Play.Wait(1.5f);
+		Play.Finish(game);
 		Assert.Equal(new[] { "first_level", "perfect_level_5" }, PlayGameServices.unlocked);
 	}
 

@@ -116,19 +116,20 @@ public class StoreTests
 	{
 		Play.Unlock(Play.Pack(1), 10);
 		Game game = Play.Level(1, 10);
-		Play.Solve(game);
-		Play.Wait(1.5f);
+		Play.Finish(game);
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.True(Play.Shown("Popup_TrialComplete"));
 		return game;
 	}
 
-	[Fact]
-	public void BuyingThePackUnlocksItOnlyWhenPaid()
+	/// <summary>
+	/// Buys from the trial complete menu unpaid (nothing changes), then paid, and goes on to level 11.
+	/// </summary>
+	static void BuyUnpaidThenPaid(string button)
 	{
 		Play.Start();
 		Game game = TrialComplete();
-		Play.Tap("Popup_TrialComplete/Button_Buy");
+		Play.Tap(button);
 		Assert.True(Play.Pack(1).IsLocked());
 		Assert.Equal(10, game.level);
 
@@ -136,27 +137,22 @@ public class StoreTests
 		game.NextLevel();
 		Host.Frame();
 		GoogleIAB.AnswerPaidInTest(true);
-		Play.Tap("Popup_TrialComplete/Button_Buy");
-		Assert.False(Play.Pack(1).IsLocked());
+		Play.Tap(button);
 		Assert.Equal(11, game.level);
+	}
+
+	[Fact]
+	public void BuyingThePackUnlocksItOnlyWhenPaid()
+	{
+		BuyUnpaidThenPaid("Popup_TrialComplete/Button_Buy");
+		Assert.False(Play.Pack(1).IsLocked());
 	}
 
 	[Fact]
 	public void BuyingAllPacksUnlocksThemOnlyWhenPaid()
 	{
-		Play.Start();
-		Game game = TrialComplete();
-		Play.Tap("Popup_TrialComplete/Button_BuyAll");
-		Assert.True(Play.Pack(1).IsLocked());
-		Assert.Equal(10, game.level);
-
-		Assert.False(Play.Shown("Popup_TrialComplete"));
-		game.NextLevel();
-		Host.Frame();
-		GoogleIAB.AnswerPaidInTest(true);
-		Play.Tap("Popup_TrialComplete/Button_BuyAll");
+		BuyUnpaidThenPaid("Popup_TrialComplete/Button_BuyAll");
 		Assert.Equal(0, PackManager.GetInstance().GetNumberOfLockedPacks());
-		Assert.Equal(11, game.level);
 	}
 
 	[Fact]
