@@ -1,10 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// The host's typed commands: wait SECONDS, tap PATH, key NAME, gui LABEL, look, offline, online, pause,
+/// The host's typed commands: wait SECONDS, tap PATH [N], key NAME, gui LABEL, look, offline, online, pause,
 /// resume, install SCHEME, quit. Each command but wait is followed by one frame.
 /// </summary>
 public static class Commands
@@ -37,18 +38,22 @@ public static class Commands
 	}
 
 	/// <summary>
-	/// Taps the button at the path when it is on the screen.
+	/// Taps the button at the path when it is on the screen; "PATH N" taps the Nth button on the screen at
+	/// that path (rows of a list share one name), counted from 1.
 	/// </summary>
 	public static bool Tap(string path)
 	{
-		GameObject go = GameObject.Find(path);
-		UIButton button = go == null ? null : go.GetComponent<UIButton>();
-		if(button == null || Host.ShownPanel(go) == null)
+		int n;
+		int space = path.LastIndexOf(' ');
+		if(space > 0 && int.TryParse(path.Substring(space + 1), out n)) path = path.Substring(0, space);
+		else n = 1;
+		List<GameObject> shown = Host.FindAll(path).FindAll(go => go.GetComponent<UIButton>() != null && Host.ShownPanel(go) != null);
+		if(n < 1 || n > shown.Count)
 		{
 			Console.WriteLine("no button on the screen at " + path);
 			return false;
 		}
-		button.Tap();
+		shown[n - 1].GetComponent<UIButton>().Tap();
 		return true;
 	}
 

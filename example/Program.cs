@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the game on the engine stand-in and reads typed commands, one a line, until end of input.
-/// Options: --language NAME, --level N, --json LEVEL, --prefs FILE, --move-promote.
+/// Options: --language NAME, --level N, --json LEVEL, --prefs FILE, --move-promote, --offline.
 /// </summary>
 public static class Program
 {
@@ -27,6 +27,7 @@ public static class Program
 				case "--json": json = args[++i]; break;
 				case "--prefs": prefs = args[++i]; break;
 				case "--move-promote": movePromote = true; break;
+				case "--offline": Application.internetReachability = NetworkReachability.NotReachable; break;
 				default:
 					Console.Error.WriteLine("unknown option " + args[i]);
 					return 2;

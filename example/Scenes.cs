@@ -52,7 +52,7 @@ public static class Scenes
 
 		GameObject boot = new GameObject("Boot");
 		boot.SetActive(false);
-		Child(boot, "Main Camera").AddComponent<Camera>();
+		Child(boot, "Main Camera").AddComponent<Camera>().transform.localPosition = new Vector3(0, 0, -10);
 
 		GameObject splash = Panel(boot, "Splash");
 		Child(splash, "Slider").AddComponent<UISlider>();

@@ -78,8 +78,8 @@ public class Board
 	}
 
 	/// <summary>
-	/// Reads a level: size, counts and items with their cells. False when an item falls off the board or
-	/// two solid items (blocks, pawns) share a cell.
+	/// Reads a level: size, counts and items with their cells. False, with the board left empty, when an
+	/// item falls off the board or two solid items (blocks, pawns) share a cell.
 	/// </summary>
 	public bool LoadHT(Hashtable level)
 	{
@@ -94,7 +94,7 @@ public class Board
 		{
 			int x = (int)UVUtil.ToLong(entry["x"]);
 			int y = (int)UVUtil.ToLong(entry["y"]);
-			if(x < 0 || y < 0 || x >= width || y >= height) return false;
+			if(x < 0 || y < 0 || x >= width || y >= height) return Reject();
 
 			Item item;
 			switch(entry["type"].ToString())
@@ -103,10 +103,16 @@ public class Board
 				case "Goal": item = new Goal(entry); break;
 				default: item = new Block(entry); numberOfBlocks++; break;
 			}
-			if(item.itemType != ItemType.Goal && IsSolid(y * width + x)) return false;
+			if(item.itemType != ItemType.Goal && IsSolid(y * width + x)) return Reject();
 			Add(item, y * width + x);
 		}
 		return true;
+	}
+
+	private bool Reject()
+	{
+		Clear();
+		return false;
 	}
 
 	public Hashtable ToHashtable()
@@ -130,9 +136,20 @@ public class Board
 
 	/// <summary>
 	/// Places the blocks and pawns on distinct random cells, walks a few random moves, puts each pawn's
-	/// goal where it ended and puts the pawns back. False when the items don't fit or no pawn moved.
+	/// goal where it ended and puts the pawns back, trying again while that leaves the board solved. False
+	/// when the items don't fit or no try made a board to play.
 	/// </summary>
 	public bool SetupNewRandom()
+	{
+		for(int tries = 0; tries < 1000; tries++)
+		{
+			if(!TryNewRandom()) return false;
+			if(!IsSolved()) return true;
+		}
+		return false;
+	}
+
+	private bool TryNewRandom()
 	{
 		Clear();
 		if(numberOfBlocks + numberOfPawns > width * height) return false;
@@ -148,14 +165,12 @@ public class Board
 			Move((Movement)random.Next(4));
 		}
 
-		bool moved = false;
 		foreach(Pawn pawn in pawns)
 		{
-			if(cells[pawn] != startCells[pawn]) moved = true;
 			Add(new Goal(pawn.color), cells[pawn]);
 		}
 		Restart();
-		return moved;
+		return true;
 	}
 
 	/// <summary>

@@ -116,6 +116,11 @@ public class InGameScreen : Menu
 			game.UseHint();
 			UpdateVisual();
 		}
+		else if(!ServerData.ready)
+		{
+			// The hint store lists the packs of the server's settings.
+			UVUtil.ShowAlert(LocalizerDB.GetInstance().GetText("NoInternetTitle"), LocalizerDB.GetInstance().GetText("NoInternetBody"), LocalizerDB.GetInstance().GetText("OK"));
+		}
 		else
 		{
 			GetHintsPopup.GetInstance().Show();

@@ -60,8 +60,4 @@ public class LanguageSelectPopup : Menu {
 			onSelectedLanguage( SystemLanguage.English );
 		}
 	}
-
-	protected override void OnBack(){
-		Button_CloseClick();
-	}
 }

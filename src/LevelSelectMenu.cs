@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Level select on the "LevelSelectMenu" object: one level at a time, Prev and Next to browse, Play starts
-/// the level when it is unlocked.
+/// the level when it is unlocked. While the pack is locked, the levels past its trial are locked too.
 /// </summary>
 public class LevelSelectMenu : Menu
 {
@@ -30,7 +30,12 @@ public class LevelSelectMenu : Menu
 		mapper.texts["Text_Pack"].Text = pack.name;
 		mapper.texts["Text_Level"].Text = level.ToString();
 		mapper.texts["Text_Stars"].Text = new string('*', pack.GetStarsForLevel(level));
-		mapper.texts["Text_Locked"].Text = pack.IsLevelLocked(level) ? LocalizerDB.GetInstance().GetText("Locked") : string.Empty;
+		mapper.texts["Text_Locked"].Text = IsLocked() ? LocalizerDB.GetInstance().GetText("Locked") : string.Empty;
+	}
+
+	private bool IsLocked()
+	{
+		return pack.IsLevelLocked(level) || (pack.IsLocked() && level > pack.trialLevels);
 	}
 
 	void Button_PrevClick()
@@ -47,7 +52,7 @@ public class LevelSelectMenu : Menu
 
 	void Button_PlayClick()
 	{
-		if(pack.IsLevelLocked(level)) return;
+		if(IsLocked()) return;
 		Hide();
 		InGameScreen.GetInstance().Show(pack, level);
 	}

@@ -45,8 +45,12 @@ public class Menu : MonoBehaviour
 		AndroidButtonsHandler.RemoveOnBack(OnBack);
 	}
 
+	/// <summary>
+	/// Back does what the menu's close button does; a menu without one hides.
+	/// </summary>
 	protected virtual void OnBack()
 	{
-		Hide();
+		if(mapper.buttons.ContainsKey("Button_Close")) SendMessage("Button_CloseClick");
+		else Hide();
 	}
 }

@@ -46,9 +46,4 @@ public class TrialCompleteMenu : Menu
 		Hide();
 		if(onDismiss != null) onDismiss();
 	}
-
-	protected override void OnBack()
-	{
-		Button_CloseClick();
-	}
 }

@@ -133,10 +133,13 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// The showing panel that holds the object, or null when the object is not on the screen.
+		/// The showing panel that holds the object, or null when the object is not on the screen: no panel
+		/// shows it, or the game moved it behind the camera.
 		/// </summary>
 		public static UIPanel ShownPanel(GameObject go)
 		{
+			Camera camera = Camera.main;
+			if(camera != null && WorldZ(go.transform) < WorldZ(camera.transform)) return null;
 			for(Transform t = go.transform; t != null; t = t.parent)
 			{
 				UIPanel panel = t.gameObject.GetComponent<UIPanel>();
@@ -145,9 +148,38 @@ namespace UnityEngine
 			return null;
 		}
 
+		static float WorldZ(Transform t)
+		{
+			float z = t.localPosition.z;
+			for(Transform p = t.parent; p != null; p = p.parent) z = p.localPosition.z + p.localScale.z * z;
+			return z;
+		}
+
 		internal static void ShowText(Component label, string text)
 		{
 			if(ShownPanel(label.gameObject) != null) Console.WriteLine("[text] " + PathOf(label.gameObject) + ": " + text.Replace("\n", "\\n"));
+		}
+
+		/// <summary>
+		/// The active objects at that path of names, in the order they were made.
+		/// </summary>
+		public static List<GameObject> FindAll(string path)
+		{
+			string[] names = path.Trim('/').Split('/');
+			List<GameObject> found = new List<GameObject>();
+			foreach(GameObject go in World.objects)
+			{
+				if(!go.activeInHierarchy) continue;
+				Transform t = go.transform;
+				int i = names.Length - 1;
+				while(i >= 0 && t != null && t.gameObject.name == names[i])
+				{
+					t = t.parent;
+					i--;
+				}
+				if(i < 0 && (!path.StartsWith("/") || t == null)) found.Add(go);
+			}
+			return found;
 		}
 
 		public static List<GameObject> AllObjects()

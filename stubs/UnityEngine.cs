@@ -92,6 +92,14 @@ namespace UnityEngine
 		{
 			return owner.GetComponent<T>();
 		}
+
+		/// <summary>
+		/// Calls the method of that name on every component of the object that has one.
+		/// </summary>
+		public void SendMessage(string methodName)
+		{
+			foreach(Component c in owner.components.ToArray()) World.Send(c, methodName);
+		}
 	}
 
 	public class Behaviour : Component
@@ -189,20 +197,8 @@ namespace UnityEngine
 		/// </summary>
 		public static GameObject Find(string path)
 		{
-			string[] names = path.Trim('/').Split('/');
-			foreach(GameObject go in World.objects)
-			{
-				if(!go.activeInHierarchy) continue;
-				Transform t = go.transform;
-				int i = names.Length - 1;
-				while(i >= 0 && t != null && t.gameObject.name == names[i])
-				{
-					t = t.parent;
-					i--;
-				}
-				if(i < 0 && (!path.StartsWith("/") || t == null)) return go;
-			}
-			return null;
+			List<GameObject> found = Host.FindAll(path);
+			return found.Count > 0 ? found[0] : null;
 		}
 	}
 
@@ -489,7 +485,12 @@ namespace UnityEngine
 						c.stack.Pop();
 						if(c.stack.Count == 0)
 						{
+							// As in the engine, a coroutine waiting on this one goes on at once.
 							c.done = true;
+							foreach(Coroutine waiting in coroutines.ToArray())
+							{
+								if(waiting.wait == c) Step(waiting, true);
+							}
 							return;
 						}
 						continue;

@@ -88,6 +88,7 @@ public class FlowTests
 		Play.Start();
 		Game game = Play.Level(0, 1);
 		Play.Finish(game);
+		Assert.False(Play.Shown("Popup_Tutorial_02"));
 		Play.Tap("Popup_LevelEnd/Button_Again");
 		Assert.False(Play.Shown("Popup_LevelEnd"));
 		Assert.Equal(0, game.moves);
@@ -192,6 +193,14 @@ public class FlowTests
 		Play.Tap("Popup_TrialComplete/Button_Close");
 		Assert.True(Play.Shown("PackSelectMenu"));
 		Assert.True(game == null);
+
+		Play.Tap("PackSelectMenu/Button_Play");
+		Play.Tap("LevelSelectMenu/Button_Prev");
+		Play.Tap("LevelSelectMenu/Button_Prev");
+		Assert.Equal("11", Play.Text("LevelSelectMenu/Text_Level"));
+		Assert.Equal("Locked", Play.Text("LevelSelectMenu/Text_Locked"));
+		Play.Tap("LevelSelectMenu/Button_Play");
+		Assert.True(Play.Shown("LevelSelectMenu"));
 	}
 
 	[Fact]
@@ -200,13 +209,25 @@ public class FlowTests
 		Play.Start();
 		ServerData.instance.SetHints(0);
 		Play.Unlock(Play.Pack(0), 3);
-		Play.Level(0, 3);
+		Game game = Play.Level(0, 3);
 		Play.Tap("InGameScreen/Button_Hint");
 		Assert.True(Play.Shown("Popup_GetHints"));
 
 		Play.Key("Escape");
 		Assert.False(Play.Shown("Popup_GetHints"));
 		Assert.True(Play.Shown("InGameScreen"));
+
+		// Back on a popup does what its close button does.
+		CrossPromoteMenu.GetInstance().Show();
+		Assert.False(game.activeControls);
+		Play.Key("Escape");
+		Assert.False(Play.Shown("Popup_MoreGames"));
+		Assert.True(game.activeControls);
+		string chosen = null;
+		AlertPopup.GetInstance().onButton += b => chosen = b;
+		AlertPopup.GetInstance().Show("T", "B", new[] { "OK" });
+		Play.Key("Escape");
+		Assert.Equal("Close", chosen);
 		Play.Key("Escape");
 		Assert.True(Play.Shown("LevelSelectMenu"));
 	}

@@ -11,6 +11,7 @@ public class LocalisationTests
 	{
 		Play.Reset();
 		string prefs = Path.Combine(Play.dataPath, "prefs.json");
+		File.WriteAllText(prefs, string.Empty);
 		Host.UsePrefsFile(prefs);
 		Application.systemLanguage = SystemLanguage.German;
 		Scenes.BuildBoot(false);
@@ -23,6 +24,7 @@ public class LocalisationTests
 		Play.Wait(5);
 		Assert.True(Play.Shown("MainMenu"));
 		Assert.Equal(SystemLanguage.German, LocalizerDB.GetInstance().language);
+		Assert.Equal("Spielen", Play.Text("MainMenu/Button_Play/Button_Play_Text"));
 		PlayerPrefs.Save();
 
 		Scenes.Prepare(Play.dataPath);
@@ -69,10 +71,11 @@ public class LocalisationTests
 		Assert.Equal("русский", list.GetChild(1).GetChild(0).GetComponent<TextMesh>().text);
 		Assert.Equal("Türk", list.GetChild(9).GetChild(0).GetComponent<TextMesh>().text);
 
-		list.GetChild(9).GetComponent<UIButton>().Tap();
+		Play.Tap("Popup_AllLanguageSelect/ScrollList/Button_Language(Clone) 10");
 		Assert.False(Play.Shown("Popup_AllLanguageSelect"));
 		Assert.Equal(SystemLanguage.Turkish, LocalizerDB.GetInstance().language);
 		Assert.Equal("Turkish", PlayerPrefs.GetString("LanguageSelected"));
+		Assert.Equal("Oyna", Play.Text("MainMenu/Button_Play/Button_Play_Text"));
 	}
 
 	[Fact]
@@ -159,8 +162,15 @@ public class LocalisationTests
 		action.toLanguage = SystemLanguage.German;
 		Play.Wait(10);
 		LocalizerDB.GetInstance().language = SystemLanguage.German;
-		Assert.Equal("[de] play", LocalizerDB.GetInstance().GetText("Play"));
-		Assert.Equal("[de] more games", LocalizerDB.GetInstance().GetText("MoreGames"));
+		Assert.Equal("[de] try our other puzzles.", LocalizerDB.GetInstance().GetText("PromoBody"));
+		Assert.Equal("Spielen", LocalizerDB.GetInstance().GetText("Play"));
+
+		Play.Reset();
+		new GameObject("Translate").AddComponent<TranslateAction>().translateAll = true;
+		Play.Wait(10);
+		Assert.Contains("[de] please rate us", German());
+		LocalizerDB.GetInstance().language = SystemLanguage.Spanish;
+		Assert.Equal("[es] please rate us in the store.", LocalizerDB.GetInstance().GetText("RateUsBody"));
 	}
 
 	[Fact]
@@ -216,6 +226,7 @@ public class LocalisationTests
 		Assert.Equal(new Vector3(0, -45, 0), b1.localPosition);
 		Assert.Equal(new Vector3(0, -35, 0), b2.localPosition);
 		Assert.Equal(-10000, b3.localPosition.z);
+		Assert.False(Commands.Tap("Popup_Generic/Button_3"));
 		Play.Tap("Popup_Generic/Button_2");
 		Assert.Equal("No", chosen);
 

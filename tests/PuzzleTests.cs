@@ -136,6 +136,13 @@ public class PuzzleTests
 		Assert.False(game.board.IsSolved());
 		Assert.InRange(game.GetBestForLevel(), 1, 12);
 		Play.Finish(game);
+
+		for(int i = 0; i < 1000; i++)
+		{
+			Board board = new Board(4, 4, 3, 3, 2 + i % 3);
+			Assert.True(board.SetupNewRandom());
+			Assert.False(board.IsSolved());
+		}
 	}
 
 	[Fact]
@@ -168,6 +175,8 @@ public class PuzzleTests
 		Board board = new Board(3, 3, 2, 2, 0);
 		Assert.False(board.LoadHT((Hashtable)MiniJSON.jsonDecode(DeadEndLevel.Replace("\"x\":2,\"y\":0", "\"x\":3,\"y\":0"))));
 		Assert.False(board.LoadHT((Hashtable)MiniJSON.jsonDecode(DeadEndLevel.Replace("\"x\":2,\"y\":1", "\"x\":2,\"y\":2"))));
+		Assert.Empty(board.items);
+		Assert.Empty(board.pawns);
 	}
 
 	[Fact]

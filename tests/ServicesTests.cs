@@ -70,8 +70,7 @@ public class ServicesTests
 
 	static void TapReward(int index)
 	{
-		GameItem(index).transform.GetChild(3).GetComponent<UIButton>().Tap();
-		Host.Frame();
+		Play.Tap("Item_Game(Clone)/Button_1 " + (index + 1));
 	}
 
 	[Fact]

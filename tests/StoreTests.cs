@@ -92,11 +92,16 @@ public class StoreTests
 		ServerData.instance.SetHints(0);
 		Play.Unlock(Play.Pack(0), 3);
 		Play.Level(0, 3);
+		ServerData.ready = false;
+		Play.Tap("InGameScreen/Button_Hint");
+		Assert.Equal("No internet", Play.Text("Popup_Generic/Text_Title"));
+		Play.Tap("Popup_Generic/Button_1");
+		ServerData.ready = true;
 		Play.Tap("InGameScreen/Button_Hint");
 		Assert.Equal("10 Hints", Play.Text("Popup_GetHints/Button_HintsPack_01/Text_Left_01"));
 		Assert.Equal("$0.99", Play.Text("Popup_GetHints/Button_HintsPack_01/Text_Right_01"));
 		Assert.Equal("Unlimited", Play.Text("Popup_GetHints/Button_HintsPack_03/Text_Left_03"));
-		Assert.Equal(string.Empty, Play.Text("Popup_GetHints/Button_HintsPack_04/Text_Left_04"));
+		Assert.Equal("5 Hints", Play.Text("Popup_GetHints/Button_HintsPack_04/Text_Left_04"));
 
 		int failed = 0;
 		Purchaser.GetInstance().onPurchaseFailed += () => failed++;
@@ -146,6 +151,8 @@ public class StoreTests
 	{
 		BuyUnpaidThenPaid("Popup_TrialComplete/Button_Buy");
 		Assert.False(Play.Pack(1).IsLocked());
+		Play.Tap("InGameScreen/Button_Back");
+		Assert.Equal(string.Empty, Play.Text("LevelSelectMenu/Text_Locked"));
 	}
 
 	[Fact]
