@@ -91,8 +91,8 @@ public class AdManager : MonoBehaviour {
 		adSystems = new Dictionary<string, IAdSystem>();
 		foreach (string adSystemName in asl) {
 			adSystems[adSystemName] = adSystemFactory.Make(adSystemName);
-			// The name stays in the dictionary even when the factory returns null, so the per-type
-			// arrays below can hold null entries.
+			// The name stays in the dictionary even when the factory returns null; the per-type
+			// arrays below leave such names out.
 			if (adSystems[adSystemName] == null) {
 				Debug.LogWarning("Missing implementation for " + adSystemName);
 			} else {
@@ -291,7 +291,7 @@ public class AdManager : MonoBehaviour {
 			}
 		}
 
-		if (settings.debugLog && !showingInterstitial) { Debug.Log("No ad in cache for any system"); }
+		if (settings.debugLog && !bannerDisplayed) { Debug.Log("No ad in cache for any system"); }
 	}
 
 	/// <summary>
@@ -349,7 +349,7 @@ public class AdManager : MonoBehaviour {
 
 	/// <summary>
 	/// Every name in this list has to be in adSystems, which GetAdSystems guarantees; otherwise the
-	/// lookup throws. A null settings list would throw at Count.
+	/// lookup throws. Names with no implementation are left out.
 	/// </summary>
 	private void LoadInterstitials() {
 		List<string> vl;
@@ -359,9 +359,11 @@ public class AdManager : MonoBehaviour {
 		ia = new IAdSystem[vl.Count];
 		int n = 0;
 		foreach (string s in vl) {
+			if (adSystems[s] == null) { continue; }
 			ia[n] = adSystems[s];
 			n++;
 		}
+		Array.Resize(ref ia, n);
 
 		interstitials = ia;
 	}
@@ -374,9 +376,11 @@ public class AdManager : MonoBehaviour {
 		ia = new IAdSystem[vl.Count];
 		int n = 0;
 		foreach (string s in vl) {
+			if (adSystems[s] == null) { continue; }
 			ia[n] = adSystems[s];
 			n++;
 		}
+		Array.Resize(ref ia, n);
 
 		banners = ia;
 	}
@@ -389,9 +393,11 @@ public class AdManager : MonoBehaviour {
 		ia = new IAdSystem[vl.Count];
 		int n = 0;
 		foreach (string s in vl) {
+			if (adSystems[s] == null) { continue; }
 			ia[n] = adSystems[s];
 			n++;
 		}
+		Array.Resize(ref ia, n);
 
 		videos = ia;
 	}
@@ -404,9 +410,11 @@ public class AdManager : MonoBehaviour {
 		ia = new IAdSystem[vl.Count];
 		int n = 0;
 		foreach (string s in vl) {
+			if (adSystems[s] == null) { continue; }
 			ia[n] = adSystems[s];
 			n++;
 		}
+		Array.Resize(ref ia, n);
 
 		v4cs = ia;
 	}

@@ -276,8 +276,9 @@ public class CrossPromote : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Waits for loading to finish, since rewarding may unlock packs or show UI. The pending key is
-	/// deleted whether or not a reward was given, so each store visit is checked only once.
+	/// Waits for loading to finish, since rewarding may unlock packs or show UI. A reward goes out
+	/// only while the server's count has one left. The pending key is deleted whether or not a
+	/// reward was given, so each store visit is checked only once.
 	/// </summary>
 	IEnumerator CheckForRewards(){
 		while( !Loader.complete ){
@@ -293,7 +294,7 @@ public class CrossPromote : MonoBehaviour {
 				}
 			}
 			if( gameToCheck != null ){
-				if( IsGameInstalled( gameToCheck ) && !WasGameRewarded( gameToCheck ) ){
+				if( IsGameInstalled( gameToCheck ) && !WasGameRewarded( gameToCheck ) && rewardsLeft > 0 ){
 					GiveRewardForGame( gameToCheck );
 					MetricsManager.GetInstance().NotifyCrossPromoteInstall( gameToCheck["name"].ToString() );
 				}

@@ -99,13 +99,13 @@ public class CrossPromoteMenu : Menu {
 	
 	/// <summary>
 	/// Turns controls off again a second later, in case something turned them back on while the
-	/// menu opened.
+	/// menu opened; those controls are then given back on close.
 	/// </summary>
 	IEnumerator VerifyNoControls(){
 		yield return new WaitForSeconds(1);
-		if( Game.anInstance != null ){
+		if( Game.anInstance != null && isShowing ){
 			Debug.Log( "activeControls" );
-			activeControls = Game.anInstance.activeControls;
+			activeControls = activeControls || Game.anInstance.activeControls;
 			Game.anInstance.activeControls = false;
 		}
 	}
@@ -113,7 +113,7 @@ public class CrossPromoteMenu : Menu {
 	void Button_CloseClick( ){
 		Hide();
 		if( Game.anInstance != null ){
-			Game.anInstance.activeControls = activeControls;
+			Game.anInstance.activeControls = activeControls || Game.anInstance.activeControls;
 		}
 		if( onClose != null ) onClose();
 	}

@@ -186,9 +186,8 @@ public class Game : MonoBehaviour
 
 		restarts = 0;
 
-		// This dereferences pack, so a board loaded from json or randomized still needs a pack
-		// assigned.
-		if(pack.order == 0 && level < 3) Tutorializer.GetInstance().Show(this);
+		// A board with no pack (randomized or loaded from json) gets no tutorial.
+		if(pack != null && pack.order == 0 && level < 3) Tutorializer.GetInstance().Show(this);
 		
 		if(onNewBoard != null) onNewBoard(level);
 		

@@ -33,12 +33,12 @@ public class HintsPrompt : Menu {
 	public override void Show ()
 	{
 		base.Show ();
+		StopAllCoroutines();
 		StartCoroutine(DoHide());
 	}
 	
 	/// <summary>
-	/// Hides the popup 2.5 seconds after Show. Calling Show again starts another timer, and the
-	/// earlier timer still fires.
+	/// Hides the popup 2.5 seconds after the last Show; calling Show again stops the earlier timer.
 	/// </summary>
 	IEnumerator DoHide()
 	{

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections;
+using System.Text.RegularExpressions;
 
 public class InvitesManager : MonoBehaviour
 {
@@ -317,15 +318,15 @@ public class InvitesManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Besides placeholders, this replaces every literal 5 and 10 in the text, including inside
-	/// longer numbers.
+	/// Besides placeholders, this replaces the numbers 5 and 10 standing alone in the text, not
+	/// the digits inside longer numbers.
 	/// </summary>
 	string FormatText(string original)
 	{
-		return original.Replace("%numFriends", NUMBER_OF_INVITEES.ToString())
-					.Replace("5", NUMBER_OF_INVITEES.ToString())
-					.Replace("%numFreeHints", NUMBER_OF_HINTS.ToString())
-					.Replace("10", NUMBER_OF_HINTS.ToString())
+		string text = original.Replace("%numFriends", NUMBER_OF_INVITEES.ToString());
+		text = Regex.Replace(text, @"(?<!\d)5(?!\d)", NUMBER_OF_INVITEES.ToString())
+					.Replace("%numFreeHints", NUMBER_OF_HINTS.ToString());
+		return Regex.Replace(text, @"(?<!\d)10(?!\d)", NUMBER_OF_HINTS.ToString())
 					.Replace("%invited", invitesSent.ToString())
 					.Replace("%needsToBeInvited", Mathf.Max(NUMBER_OF_INVITEES-invitesSent, 0).ToString());
 	}

@@ -81,7 +81,11 @@ public class Loader : MonoBehaviour
 		// Start with level 
 		if(startWithLevel)
 		{
-			if(string.IsNullOrEmpty(leveJson)) InGameScreen.GetInstance().Show(PackManager.GetInstance().levelPacks[level], 1);
+			if(string.IsNullOrEmpty(leveJson))
+			{
+				mapper.popupPanel.Dismiss();
+				InGameScreen.GetInstance().Show(PackManager.GetInstance().levelPacks[level], 1);
+			}
 			else
 			{
 				mapper.popupPanel.Dismiss();

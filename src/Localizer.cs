@@ -71,7 +71,7 @@ public class Localizer : MonoBehaviour {
 		
 		
 		//strip double spaces
-		sourceText = System.Text.RegularExpressions.Regex.Replace(sourceText, @"  ", " ");
+		sourceText = System.Text.RegularExpressions.Regex.Replace(sourceText, @"  +", " ");
 		
 		this.label = label;
 		this.key = key;

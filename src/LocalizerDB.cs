@@ -263,8 +263,7 @@ public class LocalizerDB {
 	{	
 		Hashtable mainLanguage = GetHashtable(SystemLanguage.English);
 		
-		// Writes an XML resources file with one string element per English key. WriteRaw inserts
-		// the text unescaped, so it must already be valid XML content.
+		// Writes an XML resources file with one string element per English key, the text escaped.
 		using (XmlWriter xmlWriter = new XmlTextWriter(Application.dataPath + "/Resources/strings.xml", System.Text.Encoding.UTF8)) {
 			xmlWriter.WriteStartDocument();
 			xmlWriter.WriteStartElement("resources");
@@ -275,7 +274,7 @@ public class LocalizerDB {
 				
 				xmlWriter.WriteStartElement("string");
 				xmlWriter.WriteAttributeString("name", key);
-				xmlWriter.WriteRaw (text);
+				xmlWriter.WriteString (text);
 				xmlWriter.WriteEndElement();
 			}
 			xmlWriter.WriteEndElement();
@@ -294,8 +293,8 @@ public class LocalizerDB {
 			{
 				Hashtable word = (Hashtable)mainLanguage[key]; 
 				string text = word["text"].ToString();
-				// Produces lines of the form "key" = "text"; with neither part escaped.
-				fileContent += "\"" + key + "\" = \"" + text + "\";\n";
+				// Produces lines of the form "key" = "text"; with backslashes and quotes in the text escaped.
+				fileContent += "\"" + key + "\" = \"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\";\n";
 			}
 		File.WriteAllText(path, fileContent);
 	}

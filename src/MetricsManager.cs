@@ -24,7 +24,7 @@ public class MetricsManager
 
 	private string Level(LevelPack pack, int level)
 	{
-		return pack.id + ":" + level;
+		return (pack == null ? "Random" : pack.id) + ":" + level;
 	}
 
 	public void NotifyLevelStart(LevelPack pack, int level)

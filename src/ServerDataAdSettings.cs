@@ -89,19 +89,19 @@ public class ServerDataAdSettings : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// This returns null when the server settings or the key are missing. The entries must be
-	/// strings, or the foreach cast throws.
+	/// This returns an empty list when the server settings or the key are missing. The entries must
+	/// be strings, or the foreach cast throws.
 	/// </summary>
 	private List<string> GetStringList(string key) {
 		List<string> r;
 		ArrayList al;
 
 		if (settings == null) {
-			return null;
+			return new List<string>();
 		}
 
 		if (!settings.ContainsKey(key)) {
-			return null;
+			return new List<string>();
 		}
 
 		r = new List<string>();

@@ -7,7 +7,7 @@ public class User
 
 	public void SetLevel(LevelPack pack, int level)
 	{
-		Prefs.SetString("LastPack", pack.id);
+		Prefs.SetString("LastPack", pack == null ? "Random" : pack.id);
 		Prefs.SetInt("LastLevel", level);
 	}
 }

@@ -114,6 +114,11 @@ namespace UnityEngine
 		{
 			return World.StartCoroutine(this, routine);
 		}
+
+		public void StopAllCoroutines()
+		{
+			foreach(Coroutine c in World.coroutines) if(c.owner == this) c.done = true;
+		}
 	}
 
 	public sealed class GameObject : Object

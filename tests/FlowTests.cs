@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -140,6 +141,19 @@ public class FlowTests
 		Play.Tap("Popup_LevelEnd/Button_Next");
 		Assert.False(Play.Shown("Popup_MoreGames"));
 		Assert.False(ChartboostAndroid.hasCachedInterstitial(CBLocation.HomeScreen));
+
+		// Closed at once, or opened over a board in play and closed a second later, the menu gives
+		// the controls back.
+		Prefs.SetString("CrossPromotePopupLasttTime", DateTime.Now.AddHours(-25).Ticks.ToString());
+		Play.Finish(game);
+		Play.Tap("Popup_LevelEnd/Button_Next");
+		Play.Tap("Popup_MoreGames/Button_Close");
+		Play.Wait(1.1f);
+		Assert.True(game.activeControls);
+		CrossPromote.GetInstance().ShowPopup();
+		Play.Wait(1.1f);
+		Play.Tap("Popup_MoreGames/Button_Close");
+		Play.Finish(game);
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,18 @@ public class ServicesTests
 		ads.noAds = false;
 		ads.ShowInterstitialAd();
 		Assert.False(ChartboostAndroid.hasCachedInterstitial(CBLocation.HomeScreen));
+
+		// A network the game has no implementation for, and a missing list, leave the others working.
+		Play.Reset();
+		string settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server", "settings.json"));
+		StandInServer.AnswerNext("settings.json", settings.Replace("[ \"Chartboost\", \"AdMob\" ]", "[ \"Unknown\", \"Chartboost\", \"AdMob\" ]").Replace("\"V4C\": [ \"Chartboost\" ],", string.Empty));
+		Play.Boot();
+		ads = AdManager.instance;
+		Assert.Equal(2, ads.interstitials.Length);
+		Assert.Empty(ads.v4cs);
+		ads.ShowInterstitialAd();
+		Assert.False(ChartboostAndroid.hasCachedInterstitial(CBLocation.HomeScreen));
+		Play.NoExceptions();
 	}
 
 	[Fact]
@@ -120,9 +133,19 @@ public class ServicesTests
 		Play.Wait(0.1f);
 		Assert.True(Play.Pack(1).IsLocked());
 
+		// With no rewards left on the server's count, the install unlocks nothing.
+		CrossPromote.GetInstance().rewardsLeft = 0;
 		TapReward(1);
 		Host.Pause(true);
 		UVBinding.Install("wordpuzzle");
+		Host.Pause(false);
+		Play.Wait(0.1f);
+		Assert.True(Play.Pack(1).IsLocked());
+		Assert.Equal(0, CrossPromote.GetInstance().rewardsLeft);
+
+		CrossPromote.GetInstance().rewardsLeft = 2;
+		TapReward(1);
+		Host.Pause(true);
 		Host.Pause(false);
 		Play.Wait(0.1f);
 		Assert.False(Play.Pack(1).IsLocked());
