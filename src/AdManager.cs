@@ -310,6 +310,9 @@ public class AdManager : MonoBehaviour {
 	}
 
 	public virtual void ShowVideo() {
+		if (videos == null) {
+			return;
+		}
 		foreach (IAdSystem adsystem in videos) {
 			if (!adsystem.HasAdInCache(AdType.Video, null)) {
 				if (settings.debugLog) { Debug.Log("No ad in cache for " + adsystem.service + " caching"); }
@@ -329,6 +332,9 @@ public class AdManager : MonoBehaviour {
 	}
 
 	public virtual void ShowV4C() {
+		if (v4cs == null) {
+			return;
+		}
 		foreach (IAdSystem adsystem in v4cs) {
 			if (!adsystem.HasAdInCache(AdType.V4C, null)) {
 				if (settings.debugLog) { Debug.Log("No v4c in cache for " + adsystem.service + " caching"); }

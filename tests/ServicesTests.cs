@@ -74,6 +74,15 @@ public class ServicesTests
 		Assert.False(ads.showingVideo);
 		Assert.False(ads.showingV4C);
 		Play.NoExceptions();
+
+		// Before the server's settings arrive, the video buttons do nothing.
+		Play.Reset();
+		Application.internetReachability = NetworkReachability.NotReachable;
+		Play.Boot();
+		Host.ClickGui("Show Video");
+		Host.ClickGui("Show V4C");
+		Host.Frame();
+		Play.NoExceptions();
 	}
 
 	static GameObject GameItem(int index)
