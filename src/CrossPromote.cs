@@ -43,7 +43,7 @@ public class CrossPromote : MonoBehaviour {
 	IEnumerator GetSettings(){
 		while(true){
 			while( Application.internetReachability == NetworkReachability.NotReachable ) yield return true;
-			if( ServerData.debugLog ) Debug.Log( Time.time + "Getting settings file " + settingsURL + "       attempt : " +s );
+			if( ServerData.debugLog ) Debug.Log( Time.time + "Getting settings file " + settingsURL + "       attempt : " +attempt );
 			var www = new WWW( settingsURL );
 
 			yield return www;
@@ -315,7 +315,7 @@ public class CrossPromote : MonoBehaviour {
 	}
 	
 	bool isReady;
-	int s;
+	int attempt;
 	
 	Hashtable rewardScreenHT{ get{ return gameSettings[ "thanksScreen" ] as Hashtable; } }
 	

@@ -85,9 +85,9 @@ public class Game : MonoBehaviour
 		
 		if(solved)	return false;
 
-		bool b = board.Move(movement);
+		bool moved = board.Move(movement);
 
-		if(b)
+		if(moved)
 		{
 			moves++;
 			if(onMove != null) onMove(moves);
@@ -97,12 +97,12 @@ public class Game : MonoBehaviour
 		// move that succeeded.
 		solved = board.IsSolved();
 
-		if(b && solved)
+		if(moved && solved)
 		{
 			BoardSolved();
 		}
 
-		return b;
+		return moved;
 	}
 	
 	public void RestartBoard()
@@ -136,7 +136,7 @@ public class Game : MonoBehaviour
 
 		board = new Board(width, height, numberOfPawns, numberOfColors, numberOfBlocks);
 
-		bool b = true;
+		bool loaded = true;
 
 		if(string.IsNullOrEmpty(json))
 		{
@@ -147,23 +147,23 @@ public class Game : MonoBehaviour
 				levelHT = pack.GetLevel(level);
 				if(levelHT != null)
 				{
-					b = board.LoadHT(levelHT);
+					loaded = board.LoadHT(levelHT);
 				}
 			}
 
 			if(levelHT == null)
 			{
 				Debug.Log("Randomize board");
-				b = board.SetupNewRandom();
+				loaded = board.SetupNewRandom();
 			}
 		}
 		else
 		{
 			Debug.Log("Load board");
-			b = board.LoadHT((Hashtable)MiniJSON.jsonDecode(json));
+			loaded = board.LoadHT((Hashtable)MiniJSON.jsonDecode(json));
 		}
 
-		if(b)
+		if(loaded)
 		{
 			GameObject go = (GameObject)Instantiate (Resources.Load ("GameItems/BoardRenderer"));
 			go.transform.parent = transform;

@@ -62,9 +62,9 @@ public class GetHintsPopup : Menu
 				continue;
 			}
 			i++;
-			HintPurchaseButton hintStoreItem = mapper.buttons["Button_HintsPack_0"+i].gameObject.AddComponent<HintPurchaseButton>();
-			hintStoreItem.LoadProduct(product, i);
-			hintStoreItem.onClick = this.OnPurchase;
+			HintPurchaseButton purchaseButton = mapper.buttons["Button_HintsPack_0"+i].gameObject.AddComponent<HintPurchaseButton>();
+			purchaseButton.LoadProduct(product, i);
+			purchaseButton.onClick = this.OnPurchase;
 		}
 	}
 	

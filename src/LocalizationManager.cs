@@ -14,16 +14,16 @@ public class LocalizationManager : MonoBehaviour {
 			SystemLanguage systemLanguage = Application.systemLanguage;
 			// English is the fallback, so it never counts as a translatable device language.
 			if (systemLanguage == SystemLanguage.English) return false;
-			bool flag = false;
+			bool supported = false;
 			foreach (SystemLanguage l in LocalizerDB.supportedLanguages)
 			{
 				if (systemLanguage == l)
 				{
-					flag = true;
+					supported = true;
 					break;
 				}
 			}
-			return flag;
+			return supported;
 		}
 	}
 	public static LocalizationManager GetInstance()
@@ -62,16 +62,16 @@ public class LocalizationManager : MonoBehaviour {
 		if(!PlayerPrefs.HasKey("LanguageSelected")) {
 			// Use system language
 			language = Application.systemLanguage;
-			bool flag = false;
+			bool supported = false;
 			foreach (SystemLanguage l in LocalizerDB.supportedLanguages)
 			{
 				if (language == l)
 				{
-					flag = true;
+					supported = true;
 					break;
 				}
 			}
-			if(!flag || language == SystemLanguage.English) {
+			if(!supported || language == SystemLanguage.English) {
 				// System language is English or not supported: use English
 				selectedLanguage = SystemLanguage.English;
 				language = SystemLanguage.English;

@@ -301,15 +301,15 @@ public class ServerData : MonoBehaviour {
 	/// Attempt counter; each request takes a new serial so a stale maintenance wait can tell
 	/// another attempt has started.
 	/// </summary>
-	int s = 0;
+	int attempt = 0;
 	private IEnumerator GetSettings () {
 	    while (true) {
 	        // Waits frame by frame while offline instead of spending a request.
 	        while (Application.internetReachability == NetworkReachability.NotReachable) {
 	            yield return true;
 	        }
-	        if (debugLog) Debug.Log (Time.time + "Getting settings file " + settingsURL + "       attempt : " + s);
-	        int serial = ++s;
+	        if (debugLog) Debug.Log (Time.time + "Getting settings file " + settingsURL + "       attempt : " + attempt);
+	        int serial = ++attempt;
 	        WWW www = new WWW (settingsURL);
 	        yield return www;
 	        if (!String.IsNullOrEmpty (www.error)) {
@@ -327,7 +327,7 @@ public class ServerData : MonoBehaviour {
 	                if (settings.ContainsKey ("DownForMaintenance")) {
 	                    isDownForMaintenance = true;
 	                    yield return new WaitForSeconds (60);
-	                    if (s != serial) {
+	                    if (attempt != serial) {
 	                        yield break;
 	                    }
 	                    continue;
