@@ -5,7 +5,7 @@ using P31RestKit;
 /// <summary>
 /// Base for achievements whose completion is kept locally in Prefs under "Achievement" plus the id.
 /// </summary>
-public class Achievement : object
+public class Achievement
 {
 	public Action<Achievement> onCompleted;
 	public string id;

@@ -32,8 +32,7 @@ public class AlertPopup : Menu
 			return null;
 		}
 		
-		AlertPopup popup = menu.AddComponent<AlertPopup>();
-		return popup;
+		return menu.AddComponent<AlertPopup>();
 		
 	}
 	

@@ -15,9 +15,7 @@ public class Block : Item {
 	}
 
 	public override Hashtable ToHashtable() {
-		Hashtable ht = base.ToHashtable();
-
-		return ht;
+		return base.ToHashtable();
 	}
 	
 }

@@ -383,8 +383,7 @@ public class CrossPromote : MonoBehaviour {
 		get{ 
 			// Stored as a tick count string. The "0" default gives DateTime.MinValue, so before
 			// any show the elapsed time is always large.
-			var date = new DateTime( long.Parse ( Prefs.GetString("CrossPromotePopupLasttTime", "0" ) ) );
-			return date;
+			return new DateTime( long.Parse ( Prefs.GetString("CrossPromotePopupLasttTime", "0" ) ) );
 		}
 		set{ 
 			Prefs.SetString( "CrossPromotePopupLasttTime", value.Ticks.ToString() );

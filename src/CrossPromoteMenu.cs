@@ -33,8 +33,7 @@ public class CrossPromoteMenu : Menu {
 			Debug.LogError( "menu not found!" );
 			return null;
 		}
-		var menu = go.AddComponent<CrossPromoteMenu>();
-		return menu;
+		return go.AddComponent<CrossPromoteMenu>();
 	}
 	
 	void UpdateScreen(){

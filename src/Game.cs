@@ -182,7 +182,7 @@ public class Game : MonoBehaviour
 		// The solver runs on the fresh board so the optimum move count is known before any star or
 		// cap is computed.
 		solver.Solve(board);
-		minMovesForLevel = (solver as AStarSolver).solution.Count;
+		minMovesForLevel = solver.solution.Count;
 
 		restarts = 0;
 
@@ -237,7 +237,7 @@ public class Game : MonoBehaviour
 		}
 		else
 		{
-			base.StartCoroutine(DoFailAudio());
+			StartCoroutine(DoFailAudio());
 			MetricsManager.GetInstance().NotifyLevelFail(pack, level);
 		}
 		yield return new WaitForSeconds(0.5f);
@@ -258,7 +258,7 @@ public class Game : MonoBehaviour
 
 	private void BoardFailed()
 	{
-		base.StartCoroutine(BoardSolvedPart2(0.3f, false));
+		StartCoroutine(BoardSolvedPart2(0.3f, false));
 	}
 
 	void OnButtonAgain()

@@ -25,8 +25,7 @@ public class HintsPrompt : Menu {
 			return null;
 		}
 		
-		HintsPrompt popup = menu.AddComponent<HintsPrompt>();
-		return popup;
+		return menu.AddComponent<HintsPrompt>();
 		
 	}
 	

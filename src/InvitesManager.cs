@@ -125,7 +125,7 @@ public class InvitesManager : MonoBehaviour
 		// settled, so it is granted now.
 		if(shouldGetReward)
 		{
-			base.StartCoroutine(AfterInviteWindowClosed(3));
+			StartCoroutine(AfterInviteWindowClosed(3));
 		}
 
 		yield return new WaitForSeconds(3);
@@ -237,7 +237,7 @@ public class InvitesManager : MonoBehaviour
 		{	
 			// The reward is granted after a fixed delay rather than on a result from the email
 			// composer, which returns none here.
-			base.StartCoroutine(AfterInviteWindowClosed(1));
+			StartCoroutine(AfterInviteWindowClosed(1));
 
 			if(!receivedFreeHints)
 			{

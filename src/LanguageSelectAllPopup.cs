@@ -22,8 +22,7 @@ public class LanguageSelectAllPopup : Menu {
 			Debug.LogError( "menu not found!" );
 			return null;
 		}
-		var menu = go.AddComponent<LanguageSelectAllPopup>();
-		return menu;
+		return go.AddComponent<LanguageSelectAllPopup>();
 	}
 	
 	public void Show( SystemLanguage optionalLanguage ){

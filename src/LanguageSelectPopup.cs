@@ -22,8 +22,7 @@ public class LanguageSelectPopup : Menu {
 			Debug.LogError( "menu not found!" );
 			return null;
 		}
-		var menu = go.AddComponent<LanguageSelectPopup>();
-		return menu;
+		return go.AddComponent<LanguageSelectPopup>();
 	}
 
 	

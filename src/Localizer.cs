@@ -79,10 +79,9 @@ public class Localizer : MonoBehaviour {
 
 	public void UpdateText ()
 	{
-        Localizer _this = this;
 		string localized = text;
 		label.Text = localized;
-		_this.translatedText = localized;
+		translatedText = localized;
 	}
 	
 	

@@ -105,8 +105,7 @@ public class LocalizerDB {
 	
 	public string GetPathForLanguage(SystemLanguage language)
 	{
-		string path = "Localizations/" + language.ToString();
-		return path;
+		return "Localizations/" + language.ToString();
 	}
 
 	/// <summary>

@@ -156,8 +156,7 @@ public class ServerData : MonoBehaviour {
 			if(!Prefs.HasKey("FirstInstall")) {
 				Prefs.SetString("FirstInstall", DateTime.Now.Ticks.ToString());
 			}
-			DateTime date = new DateTime(long.Parse(Prefs.GetString("FirstInstall", "0")));
-			return date;
+			return new DateTime(long.Parse(Prefs.GetString("FirstInstall", "0")));
 		}
 		set {
 			Prefs.SetString("FirstInstall", value.Ticks.ToString());
@@ -497,8 +496,7 @@ public class ServerData : MonoBehaviour {
 		string key = "AndroidPost";
 		if(settings == null) return null;
 		if(!settings.ContainsKey(key)) return null;
-		Hashtable ht = (Hashtable) settings[key];
-		return ht;
+		return (Hashtable) settings[key];
 	}
 	
 	public int GetHints() {

@@ -94,7 +94,7 @@ public class TranslatorGoogle : MonoBehaviour, ITranslator
 	/// </summary>
 	public IEnumerator DoTranslateHT(Hashtable ht, SystemLanguage fromLanguage, SystemLanguage toLanguage)
 	{
-		Debug.Log(MiniJSON.jsonEncode(ht).ToString());
+		Debug.Log(MiniJSON.jsonEncode(ht));
 		foreach(Hashtable word in ht.Values)
 		{
 			string text = word[LocalizerDB.TEXT].ToString();
