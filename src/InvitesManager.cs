@@ -134,11 +134,10 @@ public class InvitesManager : MonoBehaviour
 		// hints were received.
 		if(!receivedFreeHints && timesPopupShowed < 5 && ServerData.instance.launchCount >= 4)
 		{
-			// 864000000000 ticks of 100 ns is one day, so the popup appears at most once per 24
-			// hours.
-			if(lastPopupShowed+864000000000 > DateTime.Now.Ticks)
+			// The popup appears at most once per 24 hours.
+			if(lastPopupShowed+TimeSpan.TicksPerDay > DateTime.Now.Ticks)
 			{
-				if(ServerData.debugLog)Debug.LogWarning("Showed today " + lastPopupShowed + "+" + 864000000000 + " > " + DateTime.Now.Ticks);
+				if(ServerData.debugLog)Debug.LogWarning("Showed today " + lastPopupShowed + "+" + TimeSpan.TicksPerDay + " > " + DateTime.Now.Ticks);
 				yield break;
 			}
 			
